@@ -1,0 +1,5 @@
+public enum BossType {
+	car,
+	copter,
+	beast
+}

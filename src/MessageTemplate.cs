@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+
+public class MessageTemplate {
+	public string key;
+	public string text;
+
+	#region 数据表
+	static protected Dictionary <string, MessageTemplate> msData = new Dictionary<string, MessageTemplate>();
+	static protected string sCSV = string.Empty;
+	static protected bool sInitialized = false;
+
+	static public void SetSerializeCsv(string csv) {
+		sCSV = csv;
+		sInitialized = false;
+	}
+
+	static protected void Serialize() {
+		if (sInitialized) return;
+		sInitialized = true;
+		ConfigManager.Initialize();
+		msData.Clear();
+
+		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
+		for (int i = 0; i < dataL.Length; i++) {
+			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
+			MessageTemplate meal = new MessageTemplate();
+			meal.key = data[0];
+			meal.text = data[1];
+			msData.Add(meal.key, meal);
+		}
+	}
+
+	static public List<MessageTemplate> Lis(params object[] keys) {
+		Serialize();
+		string keyTem = string.Empty;
+		for (int n = 0; n < keys.Length; n++) { keyTem = keyTem + keys[n].ToString() + ":"; }
+
+		List <MessageTemplate> rstData = new List<MessageTemplate>();
+		foreach (var item in msData) { if ((item.Key + ":").StartsWith(keyTem)) { rstData.Add(item.Value); } }
+		return rstData;
+	}
+
+	static public Dictionary <string, MessageTemplate> Dic() {
+		Serialize();
+		return msData;
+	}
+
+	static public MessageTemplate Tem(params object[] keys) {
+		Serialize();
+		string keyTem = keys[0].ToString();
+		if (keys.Length > 1) {
+			for(int i = 1; i < keys.Length; i++) {
+				keyTem = keyTem + ":" + keys[i].ToString();
+			}
+		}
+
+		MessageTemplate rstData;
+		if (msData.TryGetValue(keyTem, out rstData)) { return rstData; }
+		return null;
+	}
+	#endregion
+}

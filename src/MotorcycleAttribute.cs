@@ -1,0 +1,3 @@
+public class MotorcycleAttribute {
+	public int maxHP = 100;
+}

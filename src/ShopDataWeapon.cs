@@ -1,0 +1,4 @@
+public class ShopDataWeapon {
+	public WeaponTemplate template;
+	public WeaponAttributeTemplate attribute;
+}

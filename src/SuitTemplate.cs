@@ -1,0 +1,3 @@
+public class SuitTemplate {
+	public string texPath;
+}
