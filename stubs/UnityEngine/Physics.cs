@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: bodies move by their velocity (no gravity, no collision response); colliders are world
 // axis-aligned boxes; queries and enter messages test those boxes.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -92,8 +93,10 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
-			foreach (Rigidbody rb in EngineLoop.Components<Rigidbody>())
-				if (!rb.isKinematic) rb.transform.position += rb.velocity * dt;
+			// Each body moves on its own in world space: parents first, so a child's move is not undone by its parent's.
+			var moving = EngineLoop.Components<Rigidbody>().FindAll(rb => !rb.isKinematic);
+			var targets = moving.ConvertAll(rb => rb.position + rb.velocity * dt);
+			foreach (int i in Enumerable.Range(0, moving.Count).OrderBy(i => Depth(moving[i].transform))) moving[i].position = targets[i];
 			List<Collider> all = Colliders(AllLayers);
 			var bounds = all.ConvertAll(c => c.bounds);
 			var bodies = all.ConvertAll(c => c.attachedRigidbody);
@@ -122,6 +125,8 @@ namespace UnityEngine
 				}
 			contacts = now;
 		}
+
+		static int Depth(Transform t) => t.parent == null ? 0 : Depth(t.parent) + 1;
 
 		static void Send(Collider self, Rigidbody body, string message, object arg)
 		{
