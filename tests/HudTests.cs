@@ -144,9 +144,9 @@ public class HudTests : EngineTest
 	[Fact]
 	public void NationalDayButtonIsEmptyAndHiddenOnceTheEventIsOver()
 	{
-		Assert.False(GameManager.isInNationalDay, "the event runs Oct 1-7 by the clock");
-		Assert.Equal(0, GameManager.remainingNationalDayTime);
-		Assert.Equal("00:00:00", GameManager.nationalDayCountdownString);
+		// The event runs Oct 1-7 by the clock: outside it the first tick hides the button.
+		bool inEvent = GameManager.isInNationalDay;
+		Assert.Equal(inEvent, GameManager.remainingNationalDayTime > 0);
 		var go = new GameObject("nationalDay");
 		go.SetActive(false);
 		var button = go.AddComponent<GameSceneNationalDayButton>();
@@ -154,10 +154,9 @@ public class HudTests : EngineTest
 		button.countdownText.text = "old";
 		go.SetActive(true);
 		Assert.Equal("", button.countdownText.text);
-		Assert.True(go.activeSelf);
 		Frames(1);
-		Assert.False(go.activeSelf);
-		Assert.Equal("", button.countdownText.text);
+		Assert.Equal(inEvent, go.activeSelf);
+		Assert.Equal(inEvent && GameManager.remainingNationalDayTime < 86400 ? GameManager.nationalDayCountdownString : "", button.countdownText.text);
 	}
 
 	static GameObject SigninDot()

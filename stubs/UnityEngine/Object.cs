@@ -102,7 +102,7 @@ namespace UnityEngine
 		internal GameObject(string name, bool unregistered)
 		{
 			this.name = name;
-			isAsset = true;
+			isAsset = unregistered;
 			transform = (Transform)AddComponentInternal(typeof(Transform));
 		}
 
