@@ -204,7 +204,6 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled = true;
-		public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
 	}
 
 	public class YieldInstruction { }
@@ -227,7 +226,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddTimer(this, methodName, time, repeatRate);
 		public void CancelInvoke() => EngineLoop.timers.RemoveAll(t => t.owner == (object)this);
 		public void CancelInvoke(string methodName) => EngineLoop.timers.RemoveAll(t => t.owner == (object)this && t.method == methodName);
-		public bool IsInvoking(string methodName) => EngineLoop.timers.Exists(t => t.owner == (object)this && t.method == methodName);
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -236,7 +234,6 @@ namespace UnityEngine
 			EngineLoop.Step(co);
 			return co;
 		}
-		public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine co in EngineLoop.coroutines) if (co.owner == (object)this) co.done = true; }
 	}
 
@@ -322,7 +319,6 @@ namespace UnityEngine
 			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, Vector3.up);
 		}
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
 
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 	}

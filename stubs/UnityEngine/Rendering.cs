@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		internal static Dictionary<int, object> globals = new Dictionary<int, object>();
 		static Dictionary<string, int> sIDs = new Dictionary<string, int>();
-		static HashSet<string> sKeywords = new HashSet<string>();
 
 		public static Shader Find(string name) => new Shader { name = name };
 		public static int PropertyToID(string name)
@@ -15,9 +14,7 @@ namespace UnityEngine
 			if (!sIDs.TryGetValue(name, out int id)) sIDs[name] = id = sIDs.Count + 1;
 			return id;
 		}
-		public static void EnableKeyword(string keyword) => sKeywords.Add(keyword);
-		public static void DisableKeyword(string keyword) => sKeywords.Remove(keyword);
-		public static bool IsKeywordEnabled(string keyword) => sKeywords.Contains(keyword);
+		public static void DisableKeyword(string keyword) { }
 		public static void SetGlobalTexture(string name, Texture value) => SetGlobalTexture(PropertyToID(name), value);
 		public static void SetGlobalTexture(int id, Texture value) => globals[id] = value;
 		public static Texture GetGlobalTexture(string name) => globals.TryGetValue(PropertyToID(name), out object v) ? v as Texture : null;

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
 		public float preferredWidth => text.Length * fontSize * characterWidth;
 	}
 
-	public class Shadow : Behaviour { public Color effectColor = new Color(0f, 0f, 0f, 0.5f); }
+	public class Shadow : Behaviour { }
 
 	public class Button : Behaviour
 	{
@@ -45,7 +45,6 @@ namespace UnityEngine.UI
 		{
 			readonly List<Action> mListeners = new List<Action>();
 			public void AddListener(Action call) => mListeners.Add(call);
-			public void RemoveAllListeners() => mListeners.Clear();
 			public void Invoke() { foreach (Action a in mListeners.ToArray()) a(); }
 		}
 		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
