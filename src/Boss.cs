@@ -162,7 +162,9 @@ public class Boss:MonoBehaviour {
 			} else {
 				SampleSound2D.PlayEffect ("1003");
 				GameManager.PlayITOEffect ("baozha", null, 5).position = mWarheadObject.position;
-				mWarheadObject.GetChild (0).parent = null;
+				Transform fx = mWarheadObject.GetChild (0);
+				fx.parent = null;
+				Destroy (fx.gameObject, 2);
 				Destroy (mWarheadObject.gameObject);
 			}
 		}

@@ -56,6 +56,10 @@ public class BossBeast:Boss {
 	
 	}
 
+	void OnDestroy(){
+		if (mFollowNode) Destroy (mFollowNode.gameObject);
+	}
+
 	void PreAttack(){
 		// Range upper bound is exclusive for ints, so +1 makes attackMaxComb reachable.
 		mAttackTimes = UnityEngine.Random.Range (attribute.attackMinComb, attribute.attackMaxComb + 1);

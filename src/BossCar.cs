@@ -34,6 +34,10 @@ public class BossCar:Boss {
 		}
 	}
 
+	void OnDestroy(){
+		if (mFollowNode) Destroy (mFollowNode.gameObject);
+	}
+
 	void PreAttack(){
 		// Unlike the beast, the car fires its first shot at once with no wind-up.
 		mAttackTimes = UnityEngine.Random.Range (attribute.attackMinComb, attribute.attackMaxComb + 1);

@@ -96,7 +96,7 @@ public class BossCopter : Boss
             {
                 // Killing earlier tweens on the source keeps an older fade from fighting this one.
                 playing.DOKill();
-                DOTween.To(() => playing.volume, v => playing.volume = v, 0f, 0.3f).SetEase(Ease.Linear);
+                DOTween.To(() => playing.volume, v => playing.volume = v, 0f, 0.3f).SetEase(Ease.Linear).SetTarget(playing);
             }
         }
     }

@@ -125,7 +125,11 @@ public class MapElementVehicle : MapElement
 	{
 		var meshObj = mr.gameObject;
 		meshObj.transform.parent = mSelfTrans.parent;
-		meshObj.GetComponent<Collider>().enabled = true;
+		var col = meshObj.GetComponent<Collider>();
+		if (col)
+		{
+			col.enabled = true;
+		}
 
 		var rigidbody = meshObj.AddComponent<Rigidbody>();
 		rigidbody.interpolation = RigidbodyInterpolation.Interpolate;

@@ -102,6 +102,8 @@ public class StampMapRenderer : MonoBehaviour
             _mTempRT = null;
             _mStampRT = null;
         }
+
+        Destroy(mStampMat);
     }
 
     void LateUpdate()

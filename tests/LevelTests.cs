@@ -188,6 +188,7 @@ public class LevelTests : EngineTest
 		var gem = El<MapElementGem>(map, "gem01");
 		var walker = El<MapElementWalker>(map, "walker01");
 		var car = El<MapElementVehicle>(map, "car01");
+		YHUtils.AddChild(new GameObject("glass"), car.transform).AddComponent<MeshRenderer>();
 		var obstacle = El<MapElementObstacle>(map, "obst01");
 		GameObject animRoot = map.mapElementsNode.Find("anim01").GetChild(0).gameObject;
 		var air = El<Collider>(map, "air01");
@@ -231,7 +232,7 @@ public class LevelTests : EngineTest
 		Assert.InRange(carTop, 3.6f, 4f);
 		Assert.InRange(carAtHit, 0f, carTop - 1f);
 		Assert.False(car);
-		Assert.All(new[] { "body", "cabin" }, n => Assert.Equal(16f, map.mapElementsNode.Find(n).GetComponent<Rigidbody>().mass));
+		Assert.All(new[] { "body", "cabin", "glass" }, n => Assert.Equal(16f, map.mapElementsNode.Find(n).GetComponent<Rigidbody>().mass));
 		var animated = YHUtils.Instantiate("Entities/MapElement/Animated/anim01").GetComponent<MapElementAnimated>();
 		animated.launchMode = MapElementAnimated.LaunchMode.immediate;
 		animated.Serialize(JsonMapper.ToObject("{\"px\":0.0,\"py\":0.0,\"pz\":0.0,\"rx\":0,\"ry\":0,\"rz\":0}"));

@@ -178,6 +178,7 @@ namespace DG.Tweening
 		public static T SetRelative<T>(this T t) where T : Tween { t.relative = true; return t; }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
 		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
+		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 	}
 
