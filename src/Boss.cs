@@ -70,7 +70,7 @@ public class Boss:MonoBehaviour {
 	void RefreshAttribute(){
 		// Picks a stage by damage taken, e.g. maxHP 10, HP 4, 3 stages gives (6/10)*3 = 1.8, index
 		// 1. At HP == maxHP it is 0; HP never reaches 0 here because death skips this call.
-		int index = (int)((float)(template.maxHP - HP) / (float)template.maxHP * template.attributeList.Count);
+		int index = (int)((float)(template.maxHP - HP) / template.maxHP * template.attributeList.Count);
 		BossAttributeTemplate newAttribute = template.attributeList [index];
 		BossAttributeTemplate oldAttribute = attribute;
 		if (newAttribute != oldAttribute) {

@@ -76,7 +76,7 @@ public class GameWorldMap : MonoBehaviour
         {
             if (!mMapSegmentsNode)
             {
-                mMapSegmentsNode = YHUtils.AddChild(new GameObject("MapSegments"), base.transform).transform;
+                mMapSegmentsNode = YHUtils.AddChild(new GameObject("MapSegments"), transform).transform;
             }
             return mMapSegmentsNode;
         }
@@ -88,7 +88,7 @@ public class GameWorldMap : MonoBehaviour
         {
             if (!mMapElementsNode)
             {
-                mMapElementsNode = YHUtils.AddChild(new GameObject("MapElements"), base.transform).transform;
+                mMapElementsNode = YHUtils.AddChild(new GameObject("MapElements"), transform).transform;
             }
             return mMapElementsNode;
         }
@@ -98,18 +98,18 @@ public class GameWorldMap : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (mIsPlaying && (bool)mHostTrans)
+        if (mIsPlaying && mHostTrans)
         {
             float z = mHostTrans.localPosition.z;
             // At most one stale or far-behind element is removed per frame; the break avoids
             // skipping entries after RemoveAt.
             for (int i = 0; i < mActivateds.Count; i++)
             {
-                if ((bool)mActivateds[i])
+                if (mActivateds[i])
                 {
                     if (z - mActivateds[i].refz > DestroyRange)
                     {
-                        UnityEngine.Object.Destroy(mActivateds[i].gameObject);
+                        Destroy(mActivateds[i].gameObject);
                         mActivateds.RemoveAt(i);
                         break;
                     }
@@ -340,7 +340,7 @@ public class GameWorldMap : MonoBehaviour
     public void AddPlayer(Motorcycle player)
     {
         MotorcycleAI motorcycleAI = player as MotorcycleAI;
-        if ((bool)motorcycleAI)
+        if (motorcycleAI)
         {
             motorcycleAI.host = mHost;
             motorcycleAI.onBeAttacked += OnAIBeAttacked;
@@ -348,12 +348,12 @@ public class GameWorldMap : MonoBehaviour
         else
         {
             // Any non-AI player is taken as the host; AIs added before it are pointed at it here.
-            mHost = (MotorcycleHost)(object)player;
+            mHost = (MotorcycleHost)player;
             mHostTrans = mHost.transform;
             foreach (Motorcycle mPlayer in mPlayers)
             {
                 MotorcycleAI motorcycleAI2 = mPlayer as MotorcycleAI;
-                if ((bool)motorcycleAI2)
+                if (motorcycleAI2)
                 {
                     motorcycleAI2.host = mHost;
                 }
@@ -364,7 +364,7 @@ public class GameWorldMap : MonoBehaviour
 
     public void RemovePlayer(Motorcycle player)
     {
-        if ((bool)(player as MotorcycleHost))
+        if (player as MotorcycleHost)
         {
             mHost = null;
             mHostTrans = null;

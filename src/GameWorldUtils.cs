@@ -57,14 +57,14 @@ public class GameWorldUtils
 
     public static void SetShadowMap(Texture tex, float width, float height, float offset)
     {
-        if ((bool)tex)
+        if (tex)
         {
             tex.hideFlags = HideFlags.DontUnloadUnusedAsset;
         }
         Texture globalTexture = Shader.GetGlobalTexture("_Global_ShadowMap");
         // The previous global shadow texture is unloaded unless it is the same one being set
         // again.
-        if ((bool)globalTexture && globalTexture != tex)
+        if (globalTexture && globalTexture != tex)
         {
             Resources.UnloadAsset(globalTexture);
         }

@@ -17,7 +17,7 @@ public abstract class MapElement : MonoBehaviour
     /// Distance used by GameWorldMap to destroy the element once the host is past it; subclasses
     /// may measure from another point.
     /// </summary>
-    public virtual float refz => base.transform.localPosition.z;
+    public virtual float refz => transform.localPosition.z;
 
     public bool isRunning
     {
@@ -33,7 +33,7 @@ public abstract class MapElement : MonoBehaviour
     public virtual void Serialize(JsonData jsonData)
     {
         // Only x and z are stored; y is always reset to 0.
-        base.transform.localPosition = new Vector3((float)(double)jsonData["px"], 0f, (float)(double)jsonData["pz"]);
+        transform.localPosition = new Vector3((float)(double)jsonData["px"], 0f, (float)(double)jsonData["pz"]);
     }
 
     public virtual JsonData ToJson()
@@ -42,9 +42,9 @@ public abstract class MapElement : MonoBehaviour
         // resource name.
         return new JsonData
         {
-            ["path"] = (resPathPrefix + base.name),
-            ["px"] = (double)base.transform.localPosition.x,
-            ["pz"] = (double)base.transform.localPosition.z
+            ["path"] = resPathPrefix + name,
+            ["px"] = transform.localPosition.x,
+            ["pz"] = transform.localPosition.z
         };
     }
 }

@@ -109,7 +109,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Searched on every read; cache the result if this is called per frame.
     /// </summary>
-    public Transform rockectMountPoint => YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "weaponRocket").transform;
+    public Transform rockectMountPoint => YHUtils.FindGameObjectByNameInAllChildren(gameObject, "weaponRocket").transform;
 
     public Transform spinePoint => mBip001Spine;
 
@@ -130,11 +130,11 @@ public class Player : MonoBehaviour
         get
         {
             // Unity's bool conversion also treats a destroyed weapon object as absent.
-            return (bool)mWeaponObject ? mWeaponObject.activeSelf : false;
+            return mWeaponObject ? mWeaponObject.activeSelf : false;
         }
         set
         {
-            if ((bool)mWeaponObject)
+            if (mWeaponObject)
             {
                 mWeaponObject.SetActive(value);
             }
@@ -173,12 +173,12 @@ public class Player : MonoBehaviour
         {
             // Reference comparison only, so assigning the same template again keeps the existing
             // hat instance.
-            if ((object)mHatTemplate != (object)value)
+            if (mHatTemplate != value)
             {
                 mHatTemplate = value;
-                if ((bool)mHat)
+                if (mHat)
                 {
-                    UnityEngine.Object.Destroy(mHat);
+                    Destroy(mHat);
                 }
                 if (mHatTemplate != null)
                 {
@@ -203,9 +203,9 @@ public class Player : MonoBehaviour
     protected virtual void Awake()
     {
         // Attack checks are measured from this child, whose height SetWeapon sets per weapon type.
-        attackRefPoint = YHUtils.AddChild(new GameObject("__AttackRefPoint"), base.transform).transform;
-        hatMountPoint = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "Hat").transform;
-        mBip001Spine = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "Bip001 Spine").transform;
+        attackRefPoint = YHUtils.AddChild(new GameObject("__AttackRefPoint"), transform).transform;
+        hatMountPoint = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "Hat").transform;
+        mBip001Spine = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "Bip001 Spine").transform;
         crown = YHUtils.Instantiate("Entities/Information/crown", hatMountPoint).GetComponent<MeshRenderer>();
         crown.enabled = false;
         mAnimator = GetComponent<Animator>();
@@ -221,7 +221,7 @@ public class Player : MonoBehaviour
 
     private void OnAnimatorIK(int layerIndex)
     {
-        if ((bool)ikTarget)
+        if (ikTarget)
         {
             mAnimator.SetLookAtPosition(ikTarget.transform.position);
             // With no hand goal only the head turns (body 0.5, head 0.5); with one the body weight
@@ -254,18 +254,18 @@ public class Player : MonoBehaviour
     {
         weapon = template;
         weaponAttribute = attribute;
-        if ((bool)mWeaponObject)
+        if (mWeaponObject)
         {
             // Immediate, so the new weapon's child searches for "trail" and "fire" cannot find the
             // old one.
-            UnityEngine.Object.DestroyImmediate(mWeaponObject);
+            DestroyImmediate(mWeaponObject);
         }
         mWeaponFireEffectObject = null;
         float attackDistance = attribute.attackDistance;
         if (template.type == WeaponType.gun)
         {
-            mLeftWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "weaponGunL").transform;
-            mRightWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "weaponGunR").transform;
+            mLeftWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "weaponGunL").transform;
+            mRightWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "weaponGunR").transform;
             // Gun: 11 rays spaced 6 degrees apart, from 60 to 120 degrees, each attackDistance
             // long; e.g. i = 5 gives 90 degrees, straight along +z.
             attackDetectDirections = new Vector3[11];
@@ -279,8 +279,8 @@ public class Player : MonoBehaviour
         }
         else
         {
-            mLeftWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "weaponL").transform;
-            mRightWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(base.gameObject, "weaponR").transform;
+            mLeftWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "weaponL").transform;
+            mRightWeaponMountPoint = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "weaponR").transform;
             if (template.attackMultipleTargets)
             {
                 // Multi-target melee: 7 rays 30 degrees apart sweeping the half circle 0 to 180.
@@ -298,7 +298,7 @@ public class Player : MonoBehaviour
                 // Single-target melee only checks straight left and right along x.
                 attackDetectDirections = new Vector3[2];
                 attackDetectDirections[0] = new Vector3(attackDistance, 0f);
-                attackDetectDirections[1] = new Vector3(0f - attackDistance, 0f);
+                attackDetectDirections[1] = new Vector3(-attackDistance, 0f);
             }
         }
         if (template.prefabPath != string.Empty)
@@ -306,14 +306,14 @@ public class Player : MonoBehaviour
             mWeaponObject = YHUtils.Instantiate(template.prefabPath, mLeftWeaponMountPoint, Vector3.zero, Quaternion.identity, Vector3.one * attribute.modelScale);
             mWeaponTrail = YHUtils.FindComponent<MeleeWeaponTrail>(mWeaponObject, "trail");
             mWeaponFireEffectObject = YHUtils.FindGameObjectByName(mWeaponObject, "fire");
-            if ((bool)mWeaponFireEffectObject)
+            if (mWeaponFireEffectObject)
             {
                 mWeaponFireEffectObject.SetActive(false);
             }
-            if ((bool)mWeaponTrail)
+            if (mWeaponTrail)
             {
                 mWeaponTrail.Emit = false;
-                mWeaponTrail.root = base.transform;
+                mWeaponTrail.root = transform;
             }
         }
         if (weapon.attackMultipleTargets)
@@ -324,7 +324,7 @@ public class Player : MonoBehaviour
         {
             // A weapon with a model uses a higher, further-back reference point than an
             // empty-handed attack.
-            attackRefPoint.localPosition = (((bool)mWeaponObject) ? new Vector3(0f, 1f, -0.25f) : new Vector3(0f, 0.8f, -0.1f));
+            attackRefPoint.localPosition = mWeaponObject ? new Vector3(0f, 1f, -0.25f) : new Vector3(0f, 0.8f, -0.1f);
         }
     }
 
@@ -334,7 +334,7 @@ public class Player : MonoBehaviour
     /// </summary>
     public void FlyOut<T>(GameObject go, Vector3 velocity) where T : Collider
     {
-        if ((bool)go)
+        if (go)
         {
             go.transform.parent = null;
             go.AddComponent<T>();
@@ -363,11 +363,11 @@ public class Player : MonoBehaviour
         FlyOut<BoxCollider>(mWeaponObject, velocity);
         FlyOut<SphereCollider>(mHat, velocity);
         // Destroy is deferred to frame end, so the lines below still run.
-        UnityEngine.Object.Destroy(this);
-        UnityEngine.Object.Destroy(mAnimator);
-        if ((bool)mWeaponTrail)
+        Destroy(this);
+        Destroy(mAnimator);
+        if (mWeaponTrail)
         {
-            UnityEngine.Object.Destroy(mWeaponTrail.gameObject);
+            Destroy(mWeaponTrail.gameObject);
         }
     }
 
@@ -402,9 +402,9 @@ public class Player : MonoBehaviour
         ikTarget = null;
         ikType = IKType.none;
         attacking = false;
-        if ((bool)mLastAttackEffect && killAttackEffect)
+        if (mLastAttackEffect && killAttackEffect)
         {
-            UnityEngine.Object.Destroy(mLastAttackEffect.gameObject);
+            Destroy(mLastAttackEffect.gameObject);
         }
     }
 
@@ -416,8 +416,8 @@ public class Player : MonoBehaviour
         mAttackMotion = weapon.motionList[UnityEngine.Random.Range(0, weapon.motionList.Count)];
         if (weapon.attackEffect != string.Empty)
         {
-            mLastAttackEffect = GameManager.PlayITOEffect(weapon.attackEffect, base.transform, 2f);
-            bool flag = mAttackTarget.transform.position.x - base.transform.position.x > 0f;
+            mLastAttackEffect = GameManager.PlayITOEffect(weapon.attackEffect, transform, 2f);
+            bool flag = mAttackTarget.transform.position.x - transform.position.x > 0f;
             if (mLastAttackEffect.childCount > 0)
             {
                 // Flips the effect on x toward the side the target is on.
@@ -447,12 +447,12 @@ public class Player : MonoBehaviour
     /// </summary>
     private bool ResetAttackDirection()
     {
-        bool flag = mAttackTarget.transform.position.x - base.transform.position.x > 0f;
-        if ((bool)mWeaponObject)
+        bool flag = mAttackTarget.transform.position.x - transform.position.x > 0f;
+        if (mWeaponObject)
         {
             bool flag2 = (!mAttackMotion.weaponMirror) ? flag : (!flag);
             YHUtils.AddChild(mWeaponObject, flag2 ? mRightWeaponMountPoint : mLeftWeaponMountPoint, Vector3.zero, Quaternion.identity, Vector3.one * weaponAttribute.modelScale);
-            if ((bool)mWeaponTrail)
+            if (mWeaponTrail)
             {
                 mWeaponTrail.Emit = true;
                 mWeaponTrail.emitTime = 2f;
@@ -464,7 +464,7 @@ public class Player : MonoBehaviour
 
     private IEnumerator ExcuteStickAttack()
     {
-        _ = ResetAttackDirection();
+        ResetAttackDirection();
         yield return new WaitForSeconds(mAttackMotion.attackTriggerDelay);
         yield return new WaitForFixedUpdate();
         // Melee always reports hit index 0 and then ends like an interrupt, but keeps the swing
@@ -485,7 +485,7 @@ public class Player : MonoBehaviour
         // Waits for the physics step so hit detection in the trigger sees current collider
         // positions.
         yield return new WaitForFixedUpdate();
-        if ((bool)mWeaponFireEffectObject)
+        if (mWeaponFireEffectObject)
         {
             mWeaponFireEffectObject.SetActive(false);
             // Toggled off then on so the muzzle effect restarts on every shot.
@@ -498,7 +498,7 @@ public class Player : MonoBehaviour
         mAttackTrigger?.Invoke(mAttackTimes);
         // Counts this shot; e.g. attackTimes 3 fires indices 0, 1, 2 and then ends the burst.
         bool hasAttackTimes = ++mAttackTimes < weaponAttribute.attackTimes;
-        if (hasAttackTimes && (bool)mAttackTarget && mAttackTarget.HP > 0)
+        if (hasAttackTimes && mAttackTarget && mAttackTarget.HP > 0)
         {
             onGunAttack?.Invoke(mAttackTimes, weaponAttribute.attackTimes);
             StartCoroutine(ExcuteGunAttack());

@@ -184,7 +184,7 @@ public class StampMapRenderer : MonoBehaviour
         RenderTexture.active = target;
         GL.PushMatrix();
         // Origin at top left with Y pointing down, matching the rows World2RTPixel produces.
-        GL.LoadPixelMatrix(0f, (float)mRTWidth, (float)mRTHeight, 0f);
+        GL.LoadPixelMatrix(0f, mRTWidth, mRTHeight, 0f);
     }
 
     /*------------------------------ DrawType ------------------------------*/
