@@ -54,14 +54,12 @@ public class BossCopter : Boss
 
     void ExcuteAttack()
     {
-        float factor;
         // Runs from 0 on the first shot of a burst toward 1 on the last; with 4 shots it takes 0,
         // 0.25, 0.5, 0.75.
-        factor = 1f - (float)mAttackTimes / mMaxAttackTimes;
-        Vector3 shootTarget;
+        float factor = 1f - (float)mAttackTimes / mMaxAttackTimes;
         // The aim point starts 20 units ahead of the target and sweeps back toward 3 units behind
         // it as the burst goes on.
-        shootTarget = new Vector3(mShootTargetX, 0, target.position.z + Mathf.Lerp(20, -3, factor));
+        Vector3 shootTarget = new Vector3(mShootTargetX, 0, target.position.z + Mathf.Lerp(20, -3, factor));
         mCannon.LookAt(shootTarget);
         Transform sparkle = GameManager.PlayITOEffect("weapon11", mCannon, 0.5f);
         sparkle.localPosition = new Vector3(0, 0, 1.5f);

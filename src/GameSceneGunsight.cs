@@ -167,9 +167,8 @@ public class GameSceneGunsight : MonoBehaviour
             // The aim point is lowered 0.6 world units on Y before projecting. Assigning to
             // Vector2 drops the depth, so ScreenToWorldPoint receives z = 0 and returns a point on
             // the canvas camera's own plane; only its x and y place the sight.
-            Vector2 mScreenSize = mMainCamera.WorldToScreenPoint(target.gunSight.position - new Vector3(0, 0.6f,0));
-            var dPos = mCanvasCamera.ScreenToWorldPoint(mScreenSize);
-            ccgunsightTransform.position = dPos;
+            Vector2 screenPoint = mMainCamera.WorldToScreenPoint(target.gunSight.position - new Vector3(0, 0.6f,0));
+            ccgunsightTransform.position = mCanvasCamera.ScreenToWorldPoint(screenPoint);
         }
     }
 }

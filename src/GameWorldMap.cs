@@ -159,18 +159,18 @@ public class GameWorldMap : MonoBehaviour
     public void Play()
     {
         mIsPlaying = true;
-        foreach (Motorcycle mPlayer in mPlayers)
+        foreach (Motorcycle player in mPlayers)
         {
-            mPlayer.Play();
+            player.Play();
         }
     }
 
     public void Stop()
     {
         mIsPlaying = false;
-        foreach (Motorcycle mPlayer in mPlayers)
+        foreach (Motorcycle player in mPlayers)
         {
-            mPlayer.Stop();
+            player.Stop();
         }
     }
 
@@ -178,40 +178,39 @@ public class GameWorldMap : MonoBehaviour
     {
         // Lane width and first lane centre; e.g. width 8 and 7 segments gives lanes 8/7 apart
         // starting at -3.43.
-        float num = aiGenerateWidth / (float)aiGenerateWidthSegments;
-        float num2 = (num - aiGenerateWidth) * 0.5f;
-        float num3 = aiGenerateOffsetZ;
-        List<int> list = new List<int>(aiGenerateWidthSegments);
+        float laneWidth = aiGenerateWidth / aiGenerateWidthSegments;
+        float firstLaneX = (laneWidth - aiGenerateWidth) * 0.5f;
+        float rowZ = aiGenerateOffsetZ;
+        List<int> lanes = new List<int>(aiGenerateWidthSegments);
         foreach (AITemplate ai in aiList)
         {
-            list.Clear();
+            lanes.Clear();
             for (int i = 0; i < aiGenerateWidthSegments; i++)
             {
                 // Random insertion builds a random permutation of the lane indices.
-                list.Insert(UnityEngine.Random.Range(0, i + 1), i);
+                lanes.Insert(UnityEngine.Random.Range(0, i + 1), i);
             }
             for (int j = 0; j < aiGenerateWidthSegments; j++)
             {
-                Vector3 vector = new Vector3(num2 + (float)list[j] * num, 0f, num3);
+                Vector3 position = new Vector3(firstLaneX + lanes[j] * laneWidth, 0f, rowZ);
                 // The first free lane in the row gets the AI; if every lane is blocked the AI is
                 // skipped but its row is still used.
-                if (!Physics.CheckBox(vector + new Vector3(0f, 0.5f, 0f), new Vector3(num * 0.5f, 0.45f, aiGenerateGridHeight * 0.5f)))
+                if (!Physics.CheckBox(position + new Vector3(0f, 0.5f, 0f), new Vector3(laneWidth * 0.5f, 0.45f, aiGenerateGridHeight * 0.5f)))
                 {
-                    MotorcycleAI.Create(this, ai).transform.position = vector;
+                    MotorcycleAI.Create(this, ai).transform.position = position;
                     break;
                 }
             }
             // Each AI takes the next row forward, whether placed or not.
-            num3 += aiGenerateGridHeight;
+            rowZ += aiGenerateGridHeight;
         }
     }
 
     public void SortPlayerRank()
     {
         // Descending z, so rank 0 is the racer furthest ahead.
-        mPlayers.Sort((Motorcycle m1, Motorcycle m2) => (!(m1.transform.position.z < m2.transform.position.z)) ? ((!(m1.transform.position.z > m2.transform.position.z)) ? 0 : (-1)) : 1);
-        int i = 0;
-        for (int count = mPlayers.Count; i < count; i++)
+        mPlayers.Sort((Motorcycle m1, Motorcycle m2) => m1.transform.position.z < m2.transform.position.z ? 1 : (m1.transform.position.z > m2.transform.position.z ? -1 : 0));
+        for (int i = 0, count = mPlayers.Count; i < count; i++)
         {
             mPlayers[i].rank = i;
         }
@@ -220,57 +219,44 @@ public class GameWorldMap : MonoBehaviour
     public JsonData ToJson()
     {
         JsonData jsonData = new JsonData();
-        JsonData jsonData2 = new JsonData();
-        jsonData2.SetJsonType(JsonType.Array);
-        foreach (Transform item2 in mapSegmentsNode)
+        JsonData segments = new JsonData();
+        segments.SetJsonType(JsonType.Array);
+        foreach (Transform segment in mapSegmentsNode)
         {
-            JsonData jsonData3 = new JsonData();
-            jsonData3["path"] = item2.name;
-            jsonData3["posZ"] = (int)item2.localPosition.z;
-            jsonData3["length"] = GameWorldUtils.CalcMapSegmentLength(item2.gameObject);
-            jsonData2.Add(jsonData3);
+            JsonData segmentData = new JsonData();
+            segmentData["path"] = segment.name;
+            segmentData["posZ"] = (int)segment.localPosition.z;
+            segmentData["length"] = GameWorldUtils.CalcMapSegmentLength(segment.gameObject);
+            segments.Add(segmentData);
         }
-        jsonData["MapSegments"] = jsonData2;
-        JsonData jsonData4 = new JsonData();
-        jsonData4.SetJsonType(JsonType.Array);
+        jsonData["MapSegments"] = segments;
+        JsonData elements = new JsonData();
+        elements.SetJsonType(JsonType.Array);
         List<MapElement> list = new List<MapElement>();
-        MapElement[] componentsInChildren = mapElementsNode.GetComponentsInChildren<MapElement>();
-        foreach (MapElement item in componentsInChildren)
+        foreach (MapElement item in mapElementsNode.GetComponentsInChildren<MapElement>())
         {
             list.Add(item);
         }
         // Ordered by z, then x, then y, giving the ascending-z order LateUpdate relies on.
         list.Sort(delegate (MapElement i1, MapElement i2)
         {
-            float z2 = i1.transform.localPosition.z;
-            Vector3 localPosition = i2.transform.localPosition;
-            if (z2 > localPosition.z)
+            if (i1.transform.localPosition.z > i2.transform.localPosition.z)
             {
                 return 1;
             }
-            float z3 = i1.transform.localPosition.z;
-            Vector3 localPosition2 = i2.transform.localPosition;
-            if (z3 == localPosition2.z)
+            if (i1.transform.localPosition.z == i2.transform.localPosition.z)
             {
-                float x = i1.transform.localPosition.x;
-                Vector3 localPosition3 = i2.transform.localPosition;
-                if (x > localPosition3.x)
+                if (i1.transform.localPosition.x > i2.transform.localPosition.x)
                 {
                     return 1;
                 }
-                float x2 = i1.transform.localPosition.x;
-                Vector3 localPosition4 = i2.transform.localPosition;
-                if (x2 == localPosition4.x)
+                if (i1.transform.localPosition.x == i2.transform.localPosition.x)
                 {
-                    float y = i1.transform.localPosition.y;
-                    Vector3 localPosition5 = i2.transform.localPosition;
-                    if (y > localPosition5.y)
+                    if (i1.transform.localPosition.y > i2.transform.localPosition.y)
                     {
                         return 1;
                     }
-                    float y2 = i1.transform.localPosition.y;
-                    Vector3 localPosition6 = i2.transform.localPosition;
-                    if (y2 == localPosition6.y)
+                    if (i1.transform.localPosition.y == i2.transform.localPosition.y)
                     {
                         return 0;
                     }
@@ -278,11 +264,11 @@ public class GameWorldMap : MonoBehaviour
             }
             return -1;
         });
-        foreach (MapElement item3 in list)
+        foreach (MapElement element in list)
         {
-            jsonData4.Add(item3.ToJson());
+            elements.Add(element.ToJson());
         }
-        jsonData["MapElements"] = jsonData4;
+        jsonData["MapElements"] = elements;
         return jsonData;
     }
 
@@ -293,24 +279,24 @@ public class GameWorldMap : MonoBehaviour
 
     public void Serialize(JsonData jsonData, bool needShadowMap)
     {
-        JsonData jsonData2 = jsonData["MapSegments"];
-        int count = jsonData2.Count;
+        JsonData segments = jsonData["MapSegments"];
+        int count = segments.Count;
         mMapSegmentBuffer = new MapSegmentObject[count];
         for (int i = 0; i < count; i++)
         {
-            GameObject gameObject = YHUtils.Instantiate(jsonData2[i]["path"].ToString(), mapSegmentsNode);
-            gameObject.transform.localPosition = new Vector3(0f, 0f, (int)jsonData2[i]["posZ"]);
+            GameObject segment = YHUtils.Instantiate(segments[i]["path"].ToString(), mapSegmentsNode);
+            segment.transform.localPosition = new Vector3(0f, 0f, (int)segments[i]["posZ"]);
             MapSegmentObject mapSegmentObject = new MapSegmentObject();
-            mapSegmentObject.length = (int)jsonData2[i]["length"];
-            mapSegmentObject.segmentObject = gameObject.transform;
+            mapSegmentObject.length = (int)segments[i]["length"];
+            mapSegmentObject.segmentObject = segment.transform;
             mMapSegmentBuffer[i] = mapSegmentObject;
         }
         // Requires at least one segment; the last segment's end marks where recycling starts
         // filling.
         mapLength = mMapSegmentBuffer[count - 1].segmentObject.localPosition.z + mMapSegmentBuffer[count - 1].length;
         mCycleMapFillLength = mapLength;
-        JsonData jsonData3 = jsonData["MapElements"];
-        mMapElementLength = jsonData3.Count;
+        JsonData elements = jsonData["MapElements"];
+        mMapElementLength = elements.Count;
         if (mMapElementLength > 0)
         {
             mMapElements = new MapElement[mMapElementLength];
@@ -318,22 +304,22 @@ public class GameWorldMap : MonoBehaviour
         length = float.MaxValue;
         for (int j = 0; j < mMapElementLength; j++)
         {
-            JsonData jsonData4 = jsonData3[j];
-            MapElement component = YHUtils.Instantiate(jsonData4["path"].ToString(), mapElementsNode).GetComponent<MapElement>();
-            component.Serialize(jsonData4);
-            mMapElements[j] = component;
-            if (component.type == MapElementType.Terminal)
+            JsonData elementData = elements[j];
+            MapElement element = YHUtils.Instantiate(elementData["path"].ToString(), mapElementsNode).GetComponent<MapElement>();
+            element.Serialize(elementData);
+            mMapElements[j] = element;
+            if (element.type == MapElementType.Terminal)
             {
                 // The finish is the nearest Terminal element plus 1 unit.
-                length = Mathf.Min(length, component.transform.position.z + 1f);
+                length = Mathf.Min(length, element.transform.position.z + 1f);
             }
         }
         if (needShadowMap && jsonData.Keys.Contains("ShadowMap"))
         {
-            JsonData jsonData5 = jsonData["ShadowMap"];
+            JsonData shadowMap = jsonData["ShadowMap"];
             // LitJson reads these as doubles, so the JSON values must hold a decimal point or the
             // cast fails.
-            GameWorldUtils.SetShadowMap(Resources.Load<Texture>(jsonData5["path"].ToString()), (float)(double)jsonData5["width"], (float)(double)jsonData5["height"], (float)(double)jsonData5["offset"]);
+            GameWorldUtils.SetShadowMap(Resources.Load<Texture>(shadowMap["path"].ToString()), (float)(double)shadowMap["width"], (float)(double)shadowMap["height"], (float)(double)shadowMap["offset"]);
         }
     }
 
@@ -350,12 +336,12 @@ public class GameWorldMap : MonoBehaviour
             // Any non-AI player is taken as the host; AIs added before it are pointed at it here.
             mHost = (MotorcycleHost)player;
             mHostTrans = mHost.transform;
-            foreach (Motorcycle mPlayer in mPlayers)
+            foreach (Motorcycle existing in mPlayers)
             {
-                MotorcycleAI motorcycleAI2 = mPlayer as MotorcycleAI;
-                if (motorcycleAI2)
+                MotorcycleAI existingAI = existing as MotorcycleAI;
+                if (existingAI)
                 {
-                    motorcycleAI2.host = mHost;
+                    existingAI.host = mHost;
                 }
             }
         }

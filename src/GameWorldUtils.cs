@@ -33,15 +33,14 @@ public class GameWorldUtils
     /// </summary>
     public static Vector3 CalcMapSegmentSize(GameObject go)
     {
-        Vector3 vector = Vector3.one * float.MaxValue;
-        Vector3 b = Vector3.one * float.MinValue;
-        MeshRenderer[] componentsInChildren = go.GetComponentsInChildren<MeshRenderer>();
-        foreach (MeshRenderer meshRenderer in componentsInChildren)
+        Vector3 min = Vector3.one * float.MaxValue;
+        Vector3 max = Vector3.one * float.MinValue;
+        foreach (MeshRenderer meshRenderer in go.GetComponentsInChildren<MeshRenderer>())
         {
-            vector = Vector3.Min(vector, meshRenderer.bounds.min);
-            b = Vector3.Max(b, meshRenderer.bounds.max);
+            min = Vector3.Min(min, meshRenderer.bounds.min);
+            max = Vector3.Max(max, meshRenderer.bounds.max);
         }
-        return b - vector;
+        return max - min;
     }
 
     public static int CalcMapSegmentLength(GameObject go)

@@ -19,7 +19,7 @@ public class MapElementJumpingPlatform : MapElement
     public override void Enter()
     {
         base.Enter();
-        var warHead = YHUtils.FindGameObjectByName(gameObject, "weaponRocket");
-        rocket = warHead ? warHead.AddComponent<Rocket>() : null;
+        var weaponRocket = YHUtils.FindGameObjectByName(gameObject, "weaponRocket");
+        rocket = weaponRocket ? weaponRocket.AddComponent<Rocket>() : null;
     }
 }

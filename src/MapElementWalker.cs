@@ -113,12 +113,11 @@ public class MapElementWalker : MapElement
         var ragdoll = YHUtils.FindGameObjectByName(gameObject, "Bip001");
         ragdoll.SetActive(true);
 
-        var cols = ragdoll.GetComponentsInChildren<Rigidbody>();
-        foreach (var col in cols)
+        foreach (var bone in ragdoll.GetComponentsInChildren<Rigidbody>())
         {
             // Higher bones get more velocity, e.g. y 2 gets the full throw, y 1 half, tipping the
             // body over.
-            col.velocity = col.position.y * 0.5f * throwVelocity;
+            bone.velocity = bone.position.y * 0.5f * throwVelocity;
         }
     }
 
@@ -178,8 +177,7 @@ public class MapElementWalker : MapElement
     private bool HasObstacleInView()
     {
         var center = mMainCollider.bounds.center;
-        bool condition = Physics.BoxCast(center, mBoxCastSize, mSelfTrans.forward, mSelfTrans.rotation, cBoxCastDistance);
-        return condition;
+        return Physics.BoxCast(center, mBoxCastSize, mSelfTrans.forward, mSelfTrans.rotation, cBoxCastDistance);
     }
 
     private void OnEnterWalkState(ALVOFEN.LiteFSMState state)

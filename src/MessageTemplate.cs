@@ -24,10 +24,10 @@ public class MessageTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			MessageTemplate meal = new MessageTemplate();
-			meal.key = data[0];
-			meal.text = data[1];
-			msData.Add(meal.key, meal);
+			MessageTemplate template = new MessageTemplate();
+			template.key = data[0];
+			template.text = data[1];
+			msData.Add(template.key, template);
 		}
 	}
 

@@ -269,12 +269,11 @@ public class Player : MonoBehaviour
             // Gun: 11 rays spaced 6 degrees apart, from 60 to 120 degrees, each attackDistance
             // long; e.g. i = 5 gives 90 degrees, straight along +z.
             attackDetectDirections = new Vector3[11];
-            float num = 60f / (float)(attackDetectDirections.Length - 1);
-            int i = 0;
-            for (int num2 = attackDetectDirections.Length; i < num2; i++)
+            float step = 60f / (attackDetectDirections.Length - 1);
+            for (int i = 0, count = attackDetectDirections.Length; i < count; i++)
             {
-                float num3 = (60f + (float)i * num) * ((float)Math.PI / 180f);
-                attackDetectDirections[i] = new Vector3(Mathf.Cos(num3) * attackDistance, 0f, Mathf.Sin(num3) * attackDistance);
+                float angle = (60f + i * step) * Mathf.Deg2Rad;
+                attackDetectDirections[i] = new Vector3(Mathf.Cos(angle) * attackDistance, 0f, Mathf.Sin(angle) * attackDistance);
             }
         }
         else
@@ -285,12 +284,11 @@ public class Player : MonoBehaviour
             {
                 // Multi-target melee: 7 rays 30 degrees apart sweeping the half circle 0 to 180.
                 attackDetectDirections = new Vector3[7];
-                float num4 = 180f / (float)(attackDetectDirections.Length - 1);
-                int j = 0;
-                for (int num5 = attackDetectDirections.Length; j < num5; j++)
+                float step = 180f / (attackDetectDirections.Length - 1);
+                for (int j = 0, count = attackDetectDirections.Length; j < count; j++)
                 {
-                    float num6 = (float)j * num4 * ((float)Math.PI / 180f);
-                    attackDetectDirections[j] = new Vector3(Mathf.Cos(num6) * attackDistance, 0f, Mathf.Sin(num6) * attackDistance);
+                    float angle = j * step * Mathf.Deg2Rad;
+                    attackDetectDirections[j] = new Vector3(Mathf.Cos(angle) * attackDistance, 0f, Mathf.Sin(angle) * attackDistance);
                 }
             }
             else
@@ -352,8 +350,7 @@ public class Player : MonoBehaviour
     /// </summary>
     public void ExcuteDeath(Vector3 velocity)
     {
-        Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
-        foreach (Rigidbody rigidbody in componentsInChildren)
+        foreach (Rigidbody rigidbody in GetComponentsInChildren<Rigidbody>())
         {
             rigidbody.isKinematic = false;
             rigidbody.GetComponent<Collider>().enabled = true;
@@ -375,7 +372,7 @@ public class Player : MonoBehaviour
     {
         // The hat is thrown sideways away from the hit (mirror sets the x sign), upward and
         // forward on top of the bike velocity.
-        Vector3 velocity = rigVelocity + new Vector3(mirror ? (-2) : 2, 2f, 4f);
+        Vector3 velocity = rigVelocity + new Vector3(mirror ? -2 : 2, 2f, 4f);
         FlyOut<SphereCollider>(mHat, velocity);
         mHat = null;
         mHatTemplate = null;
@@ -417,11 +414,11 @@ public class Player : MonoBehaviour
         if (weapon.attackEffect != string.Empty)
         {
             mLastAttackEffect = GameManager.PlayITOEffect(weapon.attackEffect, transform, 2f);
-            bool flag = mAttackTarget.transform.position.x - transform.position.x > 0f;
+            bool right = mAttackTarget.transform.position.x - transform.position.x > 0f;
             if (mLastAttackEffect.childCount > 0)
             {
                 // Flips the effect on x toward the side the target is on.
-                mLastAttackEffect.GetChild(0).transform.localScale = new Vector3(flag ? 1 : (-1), 1f, 1f) * weaponAttribute.modelScale;
+                mLastAttackEffect.GetChild(0).transform.localScale = new Vector3(right ? 1 : -1, 1f, 1f) * weaponAttribute.modelScale;
             }
         }
         mAnimator.CrossFade(mAttackMotion.key, 0.15f);
@@ -447,19 +444,19 @@ public class Player : MonoBehaviour
     /// </summary>
     private bool ResetAttackDirection()
     {
-        bool flag = mAttackTarget.transform.position.x - transform.position.x > 0f;
+        bool right = mAttackTarget.transform.position.x - transform.position.x > 0f;
         if (mWeaponObject)
         {
-            bool flag2 = (!mAttackMotion.weaponMirror) ? flag : (!flag);
-            YHUtils.AddChild(mWeaponObject, flag2 ? mRightWeaponMountPoint : mLeftWeaponMountPoint, Vector3.zero, Quaternion.identity, Vector3.one * weaponAttribute.modelScale);
+            bool rightHand = mAttackMotion.weaponMirror ? !right : right;
+            YHUtils.AddChild(mWeaponObject, rightHand ? mRightWeaponMountPoint : mLeftWeaponMountPoint, Vector3.zero, Quaternion.identity, Vector3.one * weaponAttribute.modelScale);
             if (mWeaponTrail)
             {
                 mWeaponTrail.Emit = true;
                 mWeaponTrail.emitTime = 2f;
             }
         }
-        mAnimator.SetBool(mAniMirrorID, mAttackMotion.mirror ? (!flag) : flag);
-        return flag;
+        mAnimator.SetBool(mAniMirrorID, mAttackMotion.mirror ? !right : right);
+        return right;
     }
 
     private IEnumerator ExcuteStickAttack()

@@ -23,9 +23,9 @@ public class QualityTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			QualityTemplate meal = new QualityTemplate();
-			meal.key = data[0];
-			msData.Add(meal.key, meal);
+			QualityTemplate template = new QualityTemplate();
+			template.key = data[0];
+			msData.Add(template.key, template);
 		}
 	}
 

@@ -23,9 +23,9 @@ public class SigninTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			SigninTemplate meal = new SigninTemplate();
-			meal.key = data[0];
-			msData.Add(meal.key, meal);
+			SigninTemplate template = new SigninTemplate();
+			template.key = data[0];
+			msData.Add(template.key, template);
 		}
 	}
 

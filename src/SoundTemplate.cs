@@ -27,13 +27,13 @@ public class SoundTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			SoundTemplate meal = new SoundTemplate();
-			meal.key = data[0];
-			meal.ClipPath = data[1];
-			bool.TryParse(data[2], out meal.IsLoop);
-			float.TryParse(data[3], out meal.Delay);
-			float.TryParse(data[4], out meal.volume);
-			msData.Add(meal.key, meal);
+			SoundTemplate template = new SoundTemplate();
+			template.key = data[0];
+			template.ClipPath = data[1];
+			bool.TryParse(data[2], out template.IsLoop);
+			float.TryParse(data[3], out template.Delay);
+			float.TryParse(data[4], out template.volume);
+			msData.Add(template.key, template);
 		}
 	}
 

@@ -27,13 +27,13 @@ public class WeaponAttributeTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			WeaponAttributeTemplate meal = new WeaponAttributeTemplate();
-			meal.key = data[0];
-			float.TryParse(data[1], out meal.attackDistance);
-			float.TryParse(data[2], out meal.modelScale);
-			float.TryParse(data[3], out meal.attackInterval);
-			int.TryParse(data[4], out meal.attackTimes);
-			msData.Add(meal.key, meal);
+			WeaponAttributeTemplate template = new WeaponAttributeTemplate();
+			template.key = data[0];
+			float.TryParse(data[1], out template.attackDistance);
+			float.TryParse(data[2], out template.modelScale);
+			float.TryParse(data[3], out template.attackInterval);
+			int.TryParse(data[4], out template.attackTimes);
+			msData.Add(template.key, template);
 		}
 	}
 

@@ -26,12 +26,12 @@ public class WeaponMotionTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			WeaponMotionTemplate meal = new WeaponMotionTemplate();
-			meal.key = data[0];
-			bool.TryParse(data[1], out meal.mirror);
-			bool.TryParse(data[2], out meal.weaponMirror);
-			float.TryParse(data[3], out meal.attackTriggerDelay);
-			msData.Add(meal.key, meal);
+			WeaponMotionTemplate template = new WeaponMotionTemplate();
+			template.key = data[0];
+			bool.TryParse(data[1], out template.mirror);
+			bool.TryParse(data[2], out template.weaponMirror);
+			float.TryParse(data[3], out template.attackTriggerDelay);
+			msData.Add(template.key, template);
 		}
 	}
 

@@ -54,55 +54,55 @@ public class WeaponTemplate {
 		string[] dataL = sCSV.Split(new string[]{"%-%\n"}, StringSplitOptions.None);
 		for (int i = 0; i < dataL.Length; i++) {
 			string[] data = dataL[i].Split(new string[]{"%^%"}, StringSplitOptions.None);
-			WeaponTemplate meal = new WeaponTemplate();
-			meal.key = data[0];
-			meal.name = data[1];
+			WeaponTemplate template = new WeaponTemplate();
+			template.key = data[0];
+			template.name = data[1];
 			string[] qualityL = data[2].Split(new char[]{','}); 
 			for (int j = 0; j < qualityL.Length; j++) {
-				if (qualityL[j] != string.Empty) { meal.qualityList.Add(QualityTemplate.Tem(qualityL[j])); }
+				if (qualityL[j] != string.Empty) { template.qualityList.Add(QualityTemplate.Tem(qualityL[j])); }
 			}
-			if(meal.qualityList.Count > 0) { meal.quality = meal.qualityList[0]; }
+			if(template.qualityList.Count > 0) { template.quality = template.qualityList[0]; }
 			// A failed parse leaves false or 0.
-			bool.TryParse(data[3], out meal.activityGet);
-			int.TryParse(data[4], out meal.unlockLevel);
-			float.TryParse(data[5], out meal.iapDiscount);
-			int.TryParse(data[6], out meal.getIAPIndex);
-			int.TryParse(data[7], out meal.getGemPrice);
-			int.TryParse(data[8], out meal.getAdsTimes);
-			meal.prefabPath = data[9];
-			meal.icon = data[10];
+			bool.TryParse(data[3], out template.activityGet);
+			int.TryParse(data[4], out template.unlockLevel);
+			float.TryParse(data[5], out template.iapDiscount);
+			int.TryParse(data[6], out template.getIAPIndex);
+			int.TryParse(data[7], out template.getGemPrice);
+			int.TryParse(data[8], out template.getAdsTimes);
+			template.prefabPath = data[9];
+			template.icon = data[10];
 			string[] soundL = data[11].Split(new char[]{','}); 
 			for (int j = 0; j < soundL.Length; j++) {
-				if (soundL[j] != string.Empty) { meal.soundList.Add(SoundTemplate.Tem(soundL[j])); }
+				if (soundL[j] != string.Empty) { template.soundList.Add(SoundTemplate.Tem(soundL[j])); }
 			}
-			if(meal.soundList.Count > 0) { meal.sound = meal.soundList[0]; }
+			if(template.soundList.Count > 0) { template.sound = template.soundList[0]; }
 			string[] motionL = data[12].Split(new char[]{','}); 
 			for (int j = 0; j < motionL.Length; j++) {
-				if (motionL[j] != string.Empty) { meal.motionList.Add(WeaponMotionTemplate.Tem(motionL[j])); }
+				if (motionL[j] != string.Empty) { template.motionList.Add(WeaponMotionTemplate.Tem(motionL[j])); }
 			}
-			if(meal.motionList.Count > 0) { meal.motion = meal.motionList[0]; }
+			if(template.motionList.Count > 0) { template.motion = template.motionList[0]; }
 			try {
 				// An unknown type name falls back to None.
-				meal.type = (WeaponType)System.Enum.Parse(typeof(WeaponType), data[13]);
+				template.type = (WeaponType)System.Enum.Parse(typeof(WeaponType), data[13]);
 			}
 			catch {
-				meal.type = WeaponType.None;
+				template.type = WeaponType.None;
 			}
-			bool.TryParse(data[14], out meal.attackMultipleTargets);
-			float.TryParse(data[15], out meal.attackBufferTime);
-			meal.attackEffect = data[16];
-			meal.hitEffect = data[17];
-			bool.TryParse(data[18], out meal.hitEffectToHead);
-			bool.TryParse(data[19], out meal.singleHand);
+			bool.TryParse(data[14], out template.attackMultipleTargets);
+			float.TryParse(data[15], out template.attackBufferTime);
+			template.attackEffect = data[16];
+			template.hitEffect = data[17];
+			bool.TryParse(data[18], out template.hitEffectToHead);
+			bool.TryParse(data[19], out template.singleHand);
 			string[] attributeL = data[20].Split(new char[]{','}); 
 			for (int j = 0; j < attributeL.Length; j++) {
-				if (attributeL[j] != string.Empty) { meal.attributeList.Add(WeaponAttributeTemplate.Tem(attributeL[j])); }
+				if (attributeL[j] != string.Empty) { template.attributeList.Add(WeaponAttributeTemplate.Tem(attributeL[j])); }
 			}
-			if(meal.attributeList.Count > 0) { meal.attribute = meal.attributeList[0]; }
+			if(template.attributeList.Count > 0) { template.attribute = template.attributeList[0]; }
 
 			// Add throws on a duplicate key. The flag is already set, so the rows after it are
 			// never loaded.
-			msData.Add(meal.key, meal);
+			msData.Add(template.key, template);
 		}
 	}
 
