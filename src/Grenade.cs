@@ -9,7 +9,7 @@ public class Grenade : MonoBehaviour
     {
         SphereCollider col = gameObject.AddComponent<SphereCollider>();
         col.material = Resources.Load<PhysicMaterial>("Physic Material/slippy");
-        gameObject.layer = 17;
+        gameObject.layer = GameWorldUtils.Layer_Grenade;
     }
 
     void Update()

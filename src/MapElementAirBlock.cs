@@ -21,7 +21,7 @@ public class MapElementAirBlock : MapElement
 		transform.localScale = new Vector3((float)(double)jsonData["sx"], (float)(double)jsonData["sy"], (float)(double)jsonData["sz"]);
 		// Layer 18 and trigger mode are forced on every load, so the barrier never pushes bodies
 		// physically regardless of prefab settings.
-		gameObject.layer = 18;
+		gameObject.layer = GameWorldUtils.Layer_Obstacle;
 		gameObject.GetComponent<Collider>().isTrigger = true;
 	}
 

@@ -86,7 +86,7 @@ public class MapElementVehicle : MapElement
 	private void Awake()
 	{
 		// Layer 8 is removed from the mask so the forward cast never hits it.
-		mMask ^= 1 << 8;
+		mMask ^= 1 << GameWorldUtils.Layer_Boundary;
 	}
 
 	private void Update()
@@ -146,7 +146,7 @@ public class MapElementVehicle : MapElement
 
 		// Only layer 11 breaks the car; the callback runs after Destroy is requested, which takes
 		// effect at frame end.
-		if (collision.gameObject.layer == 11){
+		if (collision.gameObject.layer == GameWorldUtils.Layer_Motor){
 			var lightFront = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "frontlights");
 			if (lightFront){
 				lightFront.SetActive(false);

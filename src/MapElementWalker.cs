@@ -36,7 +36,7 @@ public class MapElementWalker : MapElement
         base.Enter();
 
         // reset layer
-        gameObject.layer = 14;
+        gameObject.layer = GameWorldUtils.Layer_Walker;
 
         mSelfTrans = transform;
         mMainAnimator = GetComponent<Animator>();
