@@ -66,7 +66,7 @@ public class StampMapRenderer : MonoBehaviour
         _mStampRT = RenderTexture.GetTemporary(mRTWidth, mRTHeight, 0, RenderTextureFormat.R8);
         _mTempRT = RenderTexture.GetTemporary(mRTWidth, mRTHeight, 0, RenderTextureFormat.R8);
 
-        Graphics.Blit(null, _mStampRT, mStampMat, 1);
+        Graphics.Blit(null, _mStampRT, mStampMat, (int)DrawType.Clear);
 
         mCameraTrans = Camera.main.transform;
         mCameraPosZ = 5f;
@@ -117,7 +117,7 @@ public class StampMapRenderer : MonoBehaviour
 
             // The map is copied to the temp texture first because it cannot be read while it is
             // also the draw target.
-            Graphics.Blit(_mStampRT, _mTempRT, mStampMat, 2);
+            Graphics.Blit(_mStampRT, _mTempRT, mStampMat, (int)DrawType.Cover);
 
             BeginDraw(_mStampRT);
 
@@ -210,7 +210,7 @@ public class StampMapRenderer : MonoBehaviour
         if (si.p1 == si.p2)
         {
             Vector2 p = World2RTPixel(si.p1);
-            Graphics.DrawTexture(new Rect(p.x - (si.size >> 1), p.y - (si.size >> 1), si.size, si.size), si.brush, mStampMat, 0);
+            Graphics.DrawTexture(new Rect(p.x - (si.size >> 1), p.y - (si.size >> 1), si.size, si.size), si.brush, mStampMat, (int)DrawType.BlendPreMultiply);
         }
         else
         {
@@ -232,7 +232,7 @@ public class StampMapRenderer : MonoBehaviour
             mRectangleVertices[7] = p2 + n + d;
 
             mStampMat.mainTexture = si.brush;
-            mStampMat.SetPass(0);
+            mStampMat.SetPass((int)DrawType.BlendPreMultiply);
             GL.Begin(GL.TRIANGLE_STRIP);
             for (int i = 0; i < 8; i++)
             {
